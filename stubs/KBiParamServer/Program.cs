@@ -72,16 +72,11 @@ namespace KBiParamServer
             }
         }
 
-        List<byte[]> Paquetes(string ProviderName)
-        {
-            return servidor.Paquetes.GetOrAdd(ProviderName, p => new List<byte[]>());
-        }
-
         #region "Metodos de IAPPServer "
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             Verificar();
-            List<byte[]> paquetes = Paquetes(ProviderName);
+            List<byte[]> paquetes = servidor.Paquetes.GetOrAdd(ProviderName, p => new List<byte[]>());
             lock (paquetes)
             {
                 paquetes.Add((byte[])Delta);
@@ -93,7 +88,11 @@ namespace KBiParamServer
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
             Verificar();
-            List<byte[]> paquetes = Paquetes(ProviderName);
+            List<byte[]> paquetes;
+            if (!servidor.Paquetes.TryGetValue(ProviderName, out paquetes))
+            {
+                paquetes = new List<byte[]>();
+            }
             lock (paquetes)
             {
                 RecsOut = paquetes.Count;
