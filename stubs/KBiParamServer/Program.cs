@@ -25,7 +25,12 @@ namespace KBiParamServer
         {
             Usuarios = usuarios;
             SegundosInactividad = segundosInactividad;
-            AddServiceEndpoint(typeof(IKBiParamWCF), new NetTcpBinding(SecurityMode.None), "");
+            // El TcpChannelListener de Mono puede perder el aviso de una conexión que llega mientras empieza a esperar,
+            // y no la atiende hasta que vence ReceiveTimeout (10 minutos por omisión): un segundo acota esa espera.
+            // Bajo Mono ReceiveTimeout no cierra las sesiones inactivas; de eso se encarga Actividad().
+            NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
+            binding.ReceiveTimeout = TimeSpan.FromSeconds(1);
+            AddServiceEndpoint(typeof(IKBiParamWCF), binding, "");
         }
 
         public static Servidor Iniciar(int puerto, int segundosInactividad, IDictionary<string, string> usuarios)
