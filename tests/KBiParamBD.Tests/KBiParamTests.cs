@@ -100,6 +100,9 @@ namespace KBiParamBD.Tests
             parametros = new object[] { "10", "20" };
             kbiparam.AS_GetRecords("Empleados", -1, out registros, 0, "", ref parametros, ref ownerData);
             Assert.Equal("10,20", ownerData);
+
+            servidor.Paquetes["Historico"] = new List<byte[]> { new byte[100000] };
+            Assert.Equal(100000, ((byte[])kbiparam.AS_GetRecords("Historico", -1, out registros, 0, "", ref parametros, ref ownerData)).Length);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.ServiceModel;
+using System.Xml;
 
 namespace KactusDiscovery
 {
@@ -10,7 +11,12 @@ namespace KactusDiscovery
 
         public ServiceWrapper(string valueA, string valueB)
         {
-            ChannelFactory<T> fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            // Sin las cuotas de lectura por omisión (arreglos de 16 KB, mensajes de 64 KB): los paquetes de datos son de cualquier tamaño.
+            NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
+            binding.MaxReceivedMessageSize = int.MaxValue;
+            binding.MaxBufferSize = int.MaxValue;
+            binding.ReaderQuotas = XmlDictionaryReaderQuotas.Max;
+            ChannelFactory<T> fabrica = new ChannelFactory<T>(binding, new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
             Channel = fabrica.CreateChannel();
         }
     }
