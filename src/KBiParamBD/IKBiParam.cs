@@ -8,7 +8,7 @@ namespace KBiParamBD
     [GuidAttribute("ABA931CE-3359-49CC-864C-5234DBC18F59")]
     public interface IKBiParam
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStServicio);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
