@@ -459,8 +459,7 @@ namespace KBiParamBD
             {
                 object[] arrDatain = (object[])pDataIN;
 
-                int intRetorno = com.GenerarRMT(arrDatain);
-                return intRetorno;
+                return com.GenerarRMT(arrDatain);
             }
             catch (FaultException ex)
             {
