@@ -59,7 +59,7 @@ namespace KBiParamBD.Tests
             return kbiparam;
         }
 
-        #region "Trabajos"
+        #region "Llamadas"
         [Fact]
         public void ProgramLogin_DevuelveUsuarioYSesion()
         {
